@@ -109,6 +109,7 @@ namespace Welbetor.Identification.Profibus
                 return false;
             }
             
+            DeviceInfoXml = deviceInfoXml;
             ConnectCallBack = connectCallback;
             TransactionCallBack = transactionCallback;
             DisconnectCallBack = disconnectCallback;
