@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 
 using FA;
 using Fdt.Profibus;
@@ -27,7 +28,7 @@ namespace Welbetor.Identification.Profibus.Example
                 return 1;
             }
             FADeviceScanInfoItem item = args[2] == "status" ? identification.GetStatusUpdate(args[3]) : identification.BuildFdt12Identification(args[2] == "identify");
-            foreach (var property in typeof(FADeviceScanInfoItem).GetProperties())
+            foreach (PropertyInfo property in typeof(FADeviceScanInfoItem).GetProperties())
             {
                 Console.WriteLine("{0}: {1}", property.Name, property.GetValue(item));
             }
