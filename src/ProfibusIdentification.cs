@@ -22,8 +22,9 @@ namespace Welbetor.Identification.Profibus
         #region Private Properties
 
         /// <summary>
-        /// Set by OnFdtConnectResponse. As an AutoResetEvent it releases one wait and then resets,
-        /// so a response that arrives late can satisfy the next wait instead.
+        /// Set by OnFdtConnectResponse. As an AutoResetEvent it releases one wait and then resets.
+        /// Each request resets its event before it is sent, so a response that arrives after a
+        /// timeout does not satisfy the next wait.
         /// </summary>
         private AutoResetEvent mConnectReceivedEvent;
         private AutoResetEvent mTransactionReceivedEvent;
@@ -155,14 +156,14 @@ namespace Welbetor.Identification.Profibus
                 // Reads slot 1, index 1 to get the header that holds the base slot and index. The
                 // callback's result is ignored here, so a failed send only shows up as the timeout
                 // below.
+                mTransactionReceivedEvent.Reset();
                 TransactionCallBack(request);
                 // Wait till the transaction is received (or) till a timeout of 20 seconds.
                 bool ret = mTransactionReceivedEvent.WaitOne(TIMEOUT);
-                // On a timeout the method returns early without sending a disconnect, even though
-                // the connect succeeded.
                 if (!ret)
                 {
                     FillOutEmptyVMR(identItem);
+                    DisconnectCallBack(CreateDisconnectRequest());
                     return identItem;
                 }
                 int baseSlot = 0;
@@ -173,6 +174,7 @@ namespace Welbetor.Identification.Profibus
                 {
                     Logger.LogInternalMessage(InternalLogCategory.ErrorMessage, string.Format("Unable to get Base Index:{0} and Base Slot number:{1}", baseIndex, baseSlot), "ProfibusIdentifications", "BuildFdt12Identifications");
                     FillOutEmptyVMR(identItem);
+                    DisconnectCallBack(CreateDisconnectRequest());
                     return identItem;
                 }
 
@@ -236,9 +238,11 @@ namespace Welbetor.Identification.Profibus
             // Fill out empty fields using VMR files
             FillOutEmptyVMR(identItem);
 
-            // When isGetDetails is false, no connection was opened, yet the disconnect is still
-            // sent. mCommunicationReference is then whatever the last connect left, or empty.
-            DisconnectCallBack(CreateDisconnectRequest());
+            // Only a connection that was opened is closed.
+            if (toContinue)
+            {
+                DisconnectCallBack(CreateDisconnectRequest());
+            }
 
             return identItem;
         }
@@ -258,20 +262,21 @@ namespace Welbetor.Identification.Profibus
             Device = new ProfibusDevice("");
             Device.BusAddress = address;
 
-            // None of the early returns in this method sends a disconnect. The successful path
-            // also leaves the connection open.
+            // Every path after a successful connect sends a disconnect.
             if (!SendConnect())
             {
                 return status;
             }
             //Get the header Info
             String request = CreateTransactionRequest(1, 1);
+            mTransactionReceivedEvent.Reset();
             TransactionCallBack(request);
             // Wait till the transaction is received (or) till a timeout of 20 seconds.
             bool ret = mTransactionReceivedEvent.WaitOne(TIMEOUT);
 
             if (!ret)
             {
+                DisconnectCallBack(CreateDisconnectRequest());
                 return status;
             }
             int baseSlot = 0;
@@ -279,15 +284,25 @@ namespace Welbetor.Identification.Profibus
             GetBaseSlotAndIndexNum(mCurrentTransactionResponseXml, ref baseSlot, ref baseIndex);
             if (baseSlot < 0 || baseIndex < 0)
             {
+                DisconnectCallBack(CreateDisconnectRequest());
                 return status;
             }
 
-            // +13 is the same status offset that BuildFdt12Identification uses.
-            string responseXml = SendTransaction(baseIndex + 13, baseSlot);
-            string byteArray = StringUtility.GetValueFromXml("byteArray", responseXml);
-            FADeviceStatus deviceStatus = GetStatus(byteArray);
-            Logger.LogInternalMessage(InternalLogCategory.InformationMessage, string.Format("Profibus Device Status: {0}", deviceStatus), "ProfibusIdentifications", "GetStatusUpdate");
-            status.DeviceStatus = deviceStatus;
+            // +13 is the same status offset that BuildFdt12Identification uses. An empty or
+            // malformed response leaves DeviceStatus unset.
+            try
+            {
+                string responseXml = SendTransaction(baseIndex + 13, baseSlot);
+                string byteArray = StringUtility.GetValueFromXml("byteArray", responseXml);
+                FADeviceStatus deviceStatus = GetStatus(byteArray);
+                Logger.LogInternalMessage(InternalLogCategory.InformationMessage, string.Format("Profibus Device Status: {0}", deviceStatus), "ProfibusIdentifications", "GetStatusUpdate");
+                status.DeviceStatus = deviceStatus;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogInternalMessage(InternalLogCategory.ErrorMessage, ex.Message, "ProfibusIdentifications", "GetStatusUpdate");
+            }
+            DisconnectCallBack(CreateDisconnectRequest());
 
             return status;
         }
@@ -432,8 +447,7 @@ namespace Welbetor.Identification.Profibus
                 Logger.LogInternalMessage(InternalLogCategory.InformationMessage, string.Format("Filling out empty identifications using model ID: {0} manufacturer ID {1}", ModelId, identItem.ManufacturerId), "ProfibusIdentifications", "FillOutEmptyVMR");
 
                 // A vendor id found through the model id takes precedence over the one read from
-                // the device. Otherwise the device's value must parse as an integer, or the name
-                // lookups are skipped.
+                // the device. A device value that does not parse leaves the vendor id 0.
                 ManymId = VMRUtility.GetVendorID(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ModelId);
                 if (ManymId > 0)
                 {
@@ -441,7 +455,7 @@ namespace Welbetor.Identification.Profibus
                 }
                 else
                 {
-                    ManymId = System.Int32.Parse(identItem.ManufacturerId);
+                    System.Int32.TryParse(identItem.ManufacturerId, out ManymId);
                 }
                 if (String.IsNullOrEmpty(identItem.ManufacturerName))
                 {
@@ -509,6 +523,7 @@ namespace Welbetor.Identification.Profibus
             bool toContinue;
             // A false result from the callback means the request was not sent, so there is nothing
             // to wait for.
+            mConnectReceivedEvent.Reset();
             toContinue = ConnectCallBack(CreateConnectRequest());
             if (!toContinue)
             {
@@ -526,6 +541,7 @@ namespace Welbetor.Identification.Profibus
             // A rejected send tries a disconnect first and falls back to an abort if the
             // disconnect is also rejected. The empty string that comes back then fails the parsing
             // in the caller.
+            mTransactionReceivedEvent.Reset();
             bool toContinue = TransactionCallBack(transactionRequest);
             if (!toContinue)
             {

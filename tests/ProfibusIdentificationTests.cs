@@ -57,7 +57,7 @@ namespace Welbetor.Identification.Profibus.Tests
         }
 
         [Fact]
-        public void IdentifyFromVmrData_FillsVendorAndModelAndSendsOneDisconnect()
+        public void IdentifyFromVmrData_FillsVendorAndModelAndSendsNoDisconnect()
         {
             List<string> disconnects = new List<string>();
             mIdentification.Initialize(DeviceInfo("5", "18193"), r => true, r => true, r => { disconnects.Add(r); return true; }, r => true);
@@ -68,7 +68,7 @@ namespace Welbetor.Identification.Profibus.Tests
             Assert.Equal("42", item.ManufacturerId);
             Assert.Equal("Northfield Instruments", item.ManufacturerName);
             Assert.Equal("NF-200 Pressure Transmitter", item.ModelName);
-            Assert.Single(disconnects);
+            Assert.Empty(disconnects);
         }
 
         [Fact]
@@ -104,11 +104,13 @@ namespace Welbetor.Identification.Profibus.Tests
         [InlineData("20000000", FADeviceStatus.ACPositionDeviantCritical)]
         [InlineData("04000000", FADeviceStatus.ACPositionDeviantWarning)]
         [InlineData("00000000", FADeviceStatus.Ok)]
-        public void GetStatusUpdate_MasksTheDiagnosisOfTheDeviceAtTheAddress(string diagnosis, FADeviceStatus expected)
+        [InlineData("", FADeviceStatus.Unknown)]
+        public void GetStatusUpdate_MasksTheDiagnosisOfTheDeviceAtTheAddressAndDisconnects(string diagnosis, FADeviceStatus expected)
         {
-            Initialize("9", "18193", diagnosis);
+            ProfibusDpv1Channel channel = Initialize("9", "18193", diagnosis);
 
             Assert.Equal(expected, mIdentification.GetStatusUpdate("5").DeviceStatus);
+            Assert.False(channel.Transaction(mIdentification.CreateTransactionRequest(1, 1)));
         }
 
         [Fact]
