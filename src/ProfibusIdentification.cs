@@ -501,14 +501,12 @@ namespace Welbetor.Identification.Profibus
                 // Byte 1 of the header is taken as a count. The base slot and base index are read
                 // from the pair at (count - 1) * 4 and the byte after it. For example, a count of
                 // 2 reads bytes 4 and 5.
-                int responseLength = Int32.Parse(array[1].ToString());
-                int baseIndexOffset = (responseLength - 1) * 4;
-                int baseSlotOffset = baseIndexOffset + 1;
+                int responseLength = array[1];
+                int baseSlotOffset = (responseLength - 1) * 4;
+                int baseIndexOffset = baseSlotOffset + 1;
 
-                // The variable names are crossed: the byte at baseIndexOffset goes into baseSlot,
-                // and the next byte goes into baseIndex.
-                baseSlot = Int32.Parse(array[baseIndexOffset].ToString());
-                baseIndex= Int32.Parse(array[baseSlotOffset].ToString());
+                baseSlot = array[baseSlotOffset];
+                baseIndex= array[baseIndexOffset];
             }
             catch
             {
