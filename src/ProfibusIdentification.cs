@@ -440,7 +440,7 @@ namespace Welbetor.Identification.Profibus
         private void FillOutEmptyVMR(FADeviceScanInfoItem identItem)
         {
             // The catch message prints these values, so they are declared outside the try.
-            int ModelId = 0; int ManymId = 0;
+            int ModelId = 0; int ManId = 0;
             try
             {
                 ModelId = System.Int32.Parse(identItem.Model);
@@ -448,22 +448,22 @@ namespace Welbetor.Identification.Profibus
 
                 // A vendor id found through the model id takes precedence over the one read from
                 // the device. A device value that does not parse leaves the vendor id 0.
-                ManymId = VMRUtility.GetVendorID(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ModelId);
-                if (ManymId > 0)
+                ManId = VMRUtility.GetVendorID(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ModelId);
+                if (ManId > 0)
                 {
-                    identItem.ManufacturerId = ManymId.ToString();
+                    identItem.ManufacturerId = ManId.ToString();
                 }
                 else
                 {
-                    System.Int32.TryParse(identItem.ManufacturerId, out ManymId);
+                    System.Int32.TryParse(identItem.ManufacturerId, out ManId);
                 }
                 if (String.IsNullOrEmpty(identItem.ManufacturerName))
                 {
-                    identItem.ManufacturerName = VMRUtility.GetVendorName(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ManymId);
+                    identItem.ManufacturerName = VMRUtility.GetVendorName(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ManId);
                 }
                 if (String.IsNullOrEmpty(identItem.ModelName))
                 {
-                    identItem.ModelName = VMRUtility.GetModelName(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ManymId, ModelId);
+                    identItem.ModelName = VMRUtility.GetModelName(Fdt.Profibus.ProfibusDpv1Info.ProtocolId, ManId, ModelId);
                 }
 
                 // This undoes XML entity escaping in both upper and lower case. &amp; is replaced
@@ -484,7 +484,7 @@ namespace Welbetor.Identification.Profibus
             }
             catch
             {
-                Logger.LogInternalMessage(InternalLogCategory.InformationMessage, string.Format("Vendor Id: {0}, Model Id: {1} were not parsed", ManymId, ModelId), "FFH1Identifications", "FillOutEmptyVMR");
+                Logger.LogInternalMessage(InternalLogCategory.InformationMessage, string.Format("Vendor Id: {0}, Model Id: {1} were not parsed", ManId, ModelId), "FFH1Identifications", "FillOutEmptyVMR");
    
             }
             
